@@ -1,0 +1,10 @@
+namespace BWC.In.Car.Action
+{
+    public enum MessageEventType
+    {
+        Refresh,
+        GPIOBoardIsConnected,
+        PinHasChangedState,
+        PinHasUpdated,
+    }
+}

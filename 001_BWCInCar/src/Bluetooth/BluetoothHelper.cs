@@ -1,0 +1,80 @@
+namespace BWC.In.Car.Bluetooth;
+
+using System;
+using System.Collections.Generic;
+using BWC.In.Car.Bluetooth.Extensions;
+
+internal static class BluetoothHelper
+{
+    internal static byte BadTimeFlag { get; set; }
+
+    internal static byte[] GetBeaconPayload(string systemUuid, DateTime currentTime)
+    {
+        byte[] systemUuidBytes = ConvertToBytesArray(systemUuid.Replace("-", ""));
+        byte[] epochTimeBytes = GetEpochTimeAsBytes(currentTime);
+        return BeaconPayloadExtensions.AddHash(
+            BeaconPayloadExtensions.AddReserved(
+                BeaconPayloadExtensions.AddBadTimeFlag(
+                    BeaconPayloadExtensions.AddTimestamp(
+                        BeaconPayloadExtensions.AddSystemUuid(
+                            BeaconPayloadExtensions.AddEventType(
+                                BeaconPayloadExtensions.AddVersion(
+                                    BeaconPayloadExtensions.AddHeader(new List<byte>(), false))),
+                            systemUuidBytes,
+                            false),
+                        epochTimeBytes),
+                    BadTimeFlag)),
+            systemUuidBytes,
+            epochTimeBytes,
+            BadTimeFlag)
+        .ToArray();
+    }
+
+    internal static byte[] GetBeaconPayloadWithoutHeader(string systemUuid, DateTime currentTime)
+    {
+        byte[] systemUuidBytes = ConvertToBytesArray(systemUuid.Replace("-", ""));
+        byte[] epochTimeBytes = GetEpochTimeAsBytes(currentTime);
+        return BeaconPayloadExtensions.AddHash(
+             BeaconPayloadExtensions.AddReserved(
+                BeaconPayloadExtensions.AddBadTimeFlag(
+                    BeaconPayloadExtensions.AddTimestamp(
+                        BeaconPayloadExtensions.AddSystemUuid(
+                            BeaconPayloadExtensions.AddEventType(
+                                BeaconPayloadExtensions.AddVersion(
+                                    new List<byte>())),
+                            systemUuidBytes,
+                            false),
+                        epochTimeBytes),
+                    BadTimeFlag)),
+            systemUuidBytes,
+            epochTimeBytes,
+            BadTimeFlag)
+        .ToArray();
+    }
+
+    private static byte[] ConvertToBytesArray(string message)
+    {
+        List<byte> listBytes = new List<byte>();
+        for (int j = 0; j < message.Length; j += 2)
+        {
+            // convert each Hex value
+            String hexValue = "0x" + message[j] + message[j + 1];
+            byte newByte = Convert.ToByte(hexValue, 16);
+            listBytes.Add(newByte);
+        }
+        listBytes.Reverse();
+        byte[] payload = listBytes.ToArray();
+        return payload;
+    }
+
+    /// <summary>
+    /// This method returns a byte[] with 4 bytes that represents the seconds relative to an epoch start of 2022-1-1 00:00
+    /// </summary>
+    private static byte[] GetEpochTimeAsBytes(DateTime currentTime)
+    {
+        var time = currentTime - new DateTime(2022, 1, 1);
+        var epochTimeBytes = BitConverter.GetBytes((Int32)time.TotalSeconds);
+        Array.Reverse(epochTimeBytes);
+        return epochTimeBytes;
+    }
+}

@@ -1,0 +1,8 @@
+namespace BWC.In.Car
+{
+    public enum PinTypes
+    {
+        Input,
+        Output
+    }
+}

@@ -1,0 +1,8 @@
+namespace BWC.In.Car.WebPage.Model
+{
+    public enum WebPageType
+    {
+        Cameras,
+        Settings
+    }
+}
