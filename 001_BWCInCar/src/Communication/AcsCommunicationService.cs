@@ -124,7 +124,7 @@ public class AcsCommunicationService : IAcsCommunicationService
 
     private async Task<string?> StartStopRecordingAsync(string url, string cameraId, CancellationToken ct)
     {
-        var camera = new Camera { CameraId = new CameraId(cameraId) };
+        var camera = new Model.Camera { CameraId = new CameraId(cameraId) };
         using var contentData =
             GetStringContentData(camera);
         var httpResult = await PostAsync(url, contentData, ct);

@@ -1,6 +1,5 @@
 using BWC.In.Car.Common;
 using System;
-using BWC.In.Car.Configuration;
 using BWC.In.Car.Models;
 
 namespace BWC.In.Car.GPIO

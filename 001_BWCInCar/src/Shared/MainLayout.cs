@@ -32,7 +32,7 @@ namespace BWC.In.Car.Shared
             // LinesDefault has eight digits, so it carries an alpha channel.
             _lightTheme = new MudTheme()
             {
-                Palette = new PaletteLight()
+                PaletteLight = new PaletteLight()
                 {
                     Surface = "#F5F5F5",
                     Primary = "#009ddc",
@@ -64,6 +64,8 @@ namespace BWC.In.Car.Shared
             __builder.CloseComponent();
             __builder.AddMarkupContent(4, "\r\n");
             __builder.OpenComponent<global::MudBlazor.MudSnackbarProvider>(5);
+            __builder.CloseComponent();
+            __builder.OpenComponent<global::MudBlazor.MudPopoverProvider>(10);
             __builder.CloseComponent();
             __builder.AddMarkupContent(6, "\r\n\r\n");
             __builder.OpenComponent<global::MudBlazor.MudLayout>(7);

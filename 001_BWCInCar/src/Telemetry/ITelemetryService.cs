@@ -1,8 +1,5 @@
 using Axis.Telemetry;
 using Microsoft.Extensions.Logging;
-using Axis.Telemetry.Sinks.Logging;
-using Axis.Telemetry.Sinks.Metrics;
-using Axis.Telemetry.Sinks.Tracing;
 using BWC.In.Car.ComponentConfiguration;
 using BWC.In.Car.Communication;
 using BWC.In.Car.Telemetry.Model;

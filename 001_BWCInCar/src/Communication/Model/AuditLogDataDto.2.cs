@@ -1,6 +1,6 @@
 namespace BWC.In.Car.Communication.Model
 {
-    public class AuditLogDataDto
+    public partial class AuditLogDataDto
     {
         public string? FlowDirection { get; set; }
 

@@ -5,7 +5,7 @@ namespace BWC.In.Car.Communication.Model;
 /// <summary>
 /// Dto for sending log data for auditing.
 /// </summary>
-public class AuditLogDataDto
+public partial class AuditLogDataDto
 {
     /// <summary>
     /// Gets or sets pluginId.

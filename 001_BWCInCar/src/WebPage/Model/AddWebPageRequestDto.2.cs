@@ -2,7 +2,7 @@ using System.Text.Json.Serialization;
 
 namespace BWC.In.Car.WebPage.Model
 {
-    public class AddWebPageRequestDto
+    public partial class AddWebPageRequestDto
     {
         public string Name { get; set; }
         public List<string> Tags { get; set; }

@@ -5,7 +5,7 @@ namespace BWC.In.Car.WebPage.Model;
 /// <summary>
 /// The request.
 /// </summary>
-public class AddWebPageRequestDto
+public partial class AddWebPageRequestDto
 {
     /// <summary>
     /// Constructor.
