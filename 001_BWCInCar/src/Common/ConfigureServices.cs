@@ -9,5 +9,6 @@ public static class ConfigureServices
     {
         serviceCollection.AddSingleton<DapperContext>();
         serviceCollection.AddSingleton<IStorageLocal, StorageLocal>();
+        serviceCollection.AddSingleton<IActionRepository, ActionRepository>();
     }
 }
