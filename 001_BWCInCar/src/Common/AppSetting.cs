@@ -38,6 +38,7 @@ namespace BWC.In.Car.Common
             {
                 _setting.isBadTimeFlagOn = value;
                 _storageLocal.SaveAppSetting(_setting);
+                BluetoothHelper.BadTimeFlag = Convert.ToByte(value);
             }
         }
 
