@@ -19,6 +19,7 @@ public sealed class ComponentHost : IAsyncLifetime, IObserver<DiagnosticListener
     private Process acs;
     private IHost host;
     private Task<int> main;
+    private CancellationToken started;
 
     public string State { get; } = Directory.CreateTempSubdirectory("bwc-").FullName;
     public string AcsState => Path.Combine(State, "acs");
@@ -77,11 +78,7 @@ public sealed class ComponentHost : IAsyncLifetime, IObserver<DiagnosticListener
         host = null;
         main = Task.Run(() => Program.Main(Array.Empty<string>()));
         await WaitForAsync(() => host != null || main.IsCompleted);
-        if (host != null)
-        {
-            var started = host.Services.GetRequiredService<IHostApplicationLifetime>().ApplicationStarted;
-            await WaitForAsync(() => started.IsCancellationRequested || main.IsCompleted);
-        }
+        await WaitForAsync(() => started.IsCancellationRequested || main.IsCompleted);
     }
 
     public async Task StopAsync()
@@ -190,6 +187,7 @@ public sealed class ComponentHost : IAsyncLifetime, IObserver<DiagnosticListener
         if (value.Key == "HostBuilt" && value.Value is IHost built && built.Services.GetService<IHostEnvironment>() is { } && Main is { IsCompleted: false })
         {
             OnBuilt?.Invoke(built);
+            started = built.Services.GetRequiredService<IHostApplicationLifetime>().ApplicationStarted;
             host = built;
         }
     }

@@ -106,20 +106,12 @@ public class ServiceTests
     {
         component.SetPin(SystemActions.componentIsReady, "Pin6");
         component.SetInput(2, 1);
-        var outputs = new HashSet<string>();
+        var allOn = ComponentHost.WaitForAsync(() => component.Outputs() == "1 1 1 1 1 1 1 1");
         await component.StartAsync();
         try
         {
-            var watch = Task.Run(async () =>
-            {
-                while (!component.Log().Any(l => l.Contains("ComponentIsReady event")) || outputs.Count < 2)
-                {
-                    outputs.Add(component.Outputs());
-                    await Task.Delay(20);
-                }
-            });
+            await allOn;
             await component.WaitForGpioAsync();
-            Assert.Contains("1 1 1 1 1 1 1 1", outputs);
             await ComponentHost.WaitForAsync(() => component.Outputs() == "0 1 0 0 0 0 0 0");
             Assert.True(component.Services.GetRequiredService<GPIOMonitor>().PortStates[2]);
             Assert.Contains(component.Log(), l => l.Contains("Pin 2 was enabled at startup"));
