@@ -149,10 +149,11 @@ public sealed class PageTests : IAsyncLifetime
         var appSetting = Service<AppSetting>();
         var uuid = page.FindComponent<MudTextField<string>>().Find("input");
 
-        uuid.Change("not-a-uuid");
-        Assert.Equal("", appSetting.systemUUID);
         uuid.Change("01234567-89ab-cdef-0123-456789abcdef");
         page.WaitForAssertion(() => Assert.Equal("01234567-89ab-cdef-0123-456789abcdef", Service<IStorageLocal>().LoadAppSetting()?.systemUUID));
+        page.FindComponent<MudTextField<string>>().Find("input").Change("not-a-uuid");
+        page.WaitForAssertion(() => Assert.Contains(StringConstants.SystemUUIDInvalidMessage, page.Markup));
+        Assert.Equal("01234567-89ab-cdef-0123-456789abcdef", appSetting.systemUUID);
 
         var machine = Service<MachineControl>().MachineList[1];
         await ChooseAsync(page, page.FindComponent<MudSelect<MachineTemplateModel>>().Instance, machine);
