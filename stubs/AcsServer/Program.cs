@@ -21,7 +21,6 @@ if (!File.Exists(StatePath("server.pfx")))
     File.WriteAllBytes(StatePath("server.pfx"), MakeCertificate().Export(X509ContentType.Pfx, ""));
     File.WriteAllBytes(StatePath("component.pfx"), MakeCertificate().Export(X509ContentType.Pfx, ""));
     File.WriteAllText(StatePath("apikey"), Guid.NewGuid().ToString());
-    File.WriteAllText(StatePath("cameras.json"), "[]");
     File.WriteAllText(StatePath("settings.json"), new JsonObject
     {
         ["telemetry"] = new JsonObject { ["MayShareAnonymousData"] = false, ["SessionId"] = Guid.NewGuid().ToString(), ["UserId"] = Guid.NewGuid().ToString(), ["DeploymentEnvironment"] = "Test" },
@@ -29,6 +28,11 @@ if (!File.Exists(StatePath("server.pfx")))
         ["plugins"] = new JsonObject { ["Plugins"] = new JsonArray(new JsonObject { ["Id"] = StringConstants.PluginId, ["Version"] = "1.0.0" }) },
         ["apiVersion"] = new JsonObject { ["Version"] = "1.0" }
     }.ToJsonString());
+}
+
+if (!File.Exists(StatePath("cameras.json")))
+{
+    File.WriteAllText(StatePath("cameras.json"), "[]");
 }
 
 var serverCertificate = new X509Certificate2(StatePath("server.pfx"), "");

@@ -156,6 +156,28 @@ public class ServiceTests
     }
 
     [Fact]
+    public async Task AnAcsErrorIsLoggedAndTheActionGoesOn()
+    {
+        component.AddCamera("cam-unknown", "Gone from ACS", true);
+        component.SetPin(SystemActions.startRecordingVehicleCameras, "Pin3");
+        component.SetPin(SystemActions.recordingLED, "Pin4");
+        await component.StartAsync();
+        try
+        {
+            await component.WaitForGpioAsync();
+            var mark = component.AcsMark();
+            component.SetInput(0, 1);
+            await ComponentHost.WaitForAsync(() => component.Outputs().StartsWith("1"));
+            Assert.True(component.AcsSaid("StartRecording cam-unknown: refused, unknown camera", mark));
+            Assert.Contains(component.Log(), l => l.Contains("Facade: RecordingControlFacade/StartRecording Status code: NotFound"));
+        }
+        finally
+        {
+            await component.StopAsync();
+        }
+    }
+
+    [Fact]
     public async Task ActionGroupsStartTheirCamerasAndTheBeaconAndThePcActionsCallShutdown()
     {
         component.AddCamera("cam-1", "Front", true);
