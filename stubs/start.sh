@@ -18,7 +18,7 @@ rm -f "$ACS_STUB_STATE/registry.json"
 setsid dotnet "$state/acs-bin/AcsServer.dll" &
 acs=$!
 trap 'kill $acs 2>/dev/null; wait $acs 2>/dev/null || true' EXIT
-until [ -f "$ACS_STUB_STATE/registry.json" ]; do sleep 0.2; done
+until [ -f "$ACS_STUB_STATE/registry.json" ]; do kill -0 $acs || exit 1; sleep 0.2; done
 sleep 1
 
 export REGISTRY_STUB_FILE=$ACS_STUB_STATE/registry.json
