@@ -25,8 +25,7 @@ if (!File.Exists(StatePath("server.pfx")))
     {
         ["telemetry"] = new JsonObject { ["MayShareAnonymousData"] = false, ["SessionId"] = Guid.NewGuid().ToString(), ["UserId"] = Guid.NewGuid().ToString(), ["DeploymentEnvironment"] = "Test" },
         ["system"] = new JsonObject { ["ServerDisplayVersion"] = "1.0.0" },
-        ["plugins"] = new JsonObject { ["Plugins"] = new JsonArray(new JsonObject { ["Id"] = StringConstants.PluginId, ["Version"] = "1.0.0" }) },
-        ["apiVersion"] = new JsonObject { ["Version"] = "1.0" }
+        ["plugins"] = new JsonObject { ["Plugins"] = new JsonArray(new JsonObject { ["Id"] = StringConstants.PluginId, ["Version"] = "1.0.0" }) }
     }.ToJsonString());
 }
 
@@ -83,7 +82,6 @@ app.MapGet(api + StringConstants.GetCamerasUrl, () => Get(StringConstants.GetCam
 app.MapGet(api + StringConstants.GetServerTelemetrySettings, () => Get(StringConstants.GetServerTelemetrySettings, Settings("telemetry")));
 app.MapGet(api + StringConstants.GetSystemInformation, () => Get(StringConstants.GetSystemInformation, Settings("system")));
 app.MapGet(api + StringConstants.GetPlugins, () => Get(StringConstants.GetPlugins, Settings("plugins")));
-app.MapGet(api + StringConstants.GetAcsApiVersionUrl, () => Get(StringConstants.GetAcsApiVersionUrl, Settings("apiVersion")));
 
 async Task<IResult> Recording(HttpRequest request, bool start)
 {
