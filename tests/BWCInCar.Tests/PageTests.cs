@@ -62,6 +62,7 @@ public sealed class PageTests : IAsyncLifetime
         component.Sql("UPDATE CameraSetting SET CameraName = 'Old name'");
         component.AddCamera("cam-gone", "Gone", false);
         component.Sql("INSERT INTO Action VALUES ('group-1', 'NoPin', 'Rear group', 0, 'Input', 0)");
+        component.Sql("INSERT INTO CameraGroup VALUES ('cam-gone', 'group-1')");
         var mark = component.AcsMark();
         var page = await OpenAsync<Cameras>("/");
         page.WaitForAssertion(() => Assert.Contains("Rear", page.Markup));
@@ -69,6 +70,7 @@ public sealed class PageTests : IAsyncLifetime
         Assert.Equal(new[] { "Front", "Rear" }, Service<CameraListService>().cameraList.Select(c => c.Name));
         Assert.DoesNotContain("Gone", page.Markup);
         Assert.Equal(new[] { "cam-1", "cam-2" }, Service<IStorageLocal>().LoadCameraList().Select(c => c.CameraId).Order());
+        Assert.Empty(Service<IStorageLocal>().LoadCameraGroups("cam-gone"));
 
         page.FindAll("input[type=checkbox]")[1].Change(true);
         var select = page.FindComponents<MudSelect<string>>()[1].Instance;

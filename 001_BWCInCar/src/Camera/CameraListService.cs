@@ -69,6 +69,7 @@ namespace BWC.In.Car.Camera
 
             foreach (var deletedCamera in deletedCameras)
             {
+                deletedCamera.RecordingGroups = [];
                 deletedCamera.DeleteCameraSetting();
                 cameraList.Remove(deletedCamera);
             }
