@@ -61,6 +61,7 @@ namespace BWC.In.Car
             {
                 logger.LogInformation("Started Component");
                 await LoadAndCheckConfigurationAsync(ct);
+                if (hostApplicationLifetime.ApplicationStopping.IsCancellationRequested) return;
                 await telemetryService.UpdateTelemetryConfigAsync(ct);
                 await webPageService.AddWebPagesAsync(ct);
 			}
@@ -96,6 +97,7 @@ namespace BWC.In.Car
 				var error = $"No valid server certificate found in {configuration.ExternalApiPublicCertificatePath}.";
 				logger.LogCritical(error);
 				await SendTelemetryAndStopServiceAsync($"{StringConstants.CriticalExceptionTag}{error}", "LoadAndCheckConfigurationAsync", ct);
+				return;
 			}
 
 			configuration.ExternalIPAddress = IPAddress.Loopback.ToString();
@@ -105,6 +107,7 @@ namespace BWC.In.Car
 				var error = "Required ACS server values not found in registry.";
 				logger.LogCritical(error);
 				await SendTelemetryAndStopServiceAsync($"{StringConstants.CriticalExceptionTag}{error}", "LoadAndCheckConfigurationAsync", ct);
+				return;
 			}
 
 			logger.LogInformation($"Configuration: {configuration}");

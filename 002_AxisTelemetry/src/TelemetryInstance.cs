@@ -108,19 +108,20 @@ namespace Axis.Telemetry
 		{
 			if (!IsEnabled && !feedbackBypass) return;
 
-			if (telemetryProperties == null) telemetryProperties = new Dictionary<string, string>();
+			telemetryProperties = telemetryProperties == null
+				? new Dictionary<string, string>()
+				: new Dictionary<string, string>(telemetryProperties);
 
-			telemetryProperties.Add(TelemetryStrings.TelemetryCategoryString, telemetryCategory);
-			telemetryProperties.Add(TelemetryStrings.EventLabelString, eventLabel);
+			telemetryProperties[TelemetryStrings.TelemetryCategoryString] = telemetryCategory;
+			telemetryProperties[TelemetryStrings.EventLabelString] = eventLabel;
 
 			if (limitBypass)
-				telemetryProperties.Add(TelemetryStrings.LimiterBypassString, bool.TrueString);
+				telemetryProperties[TelemetryStrings.LimiterBypassString] = bool.TrueString;
 			if (feedbackBypass)
 			{
-				telemetryProperties.Add(
-					TelemetryStrings.LimiterBypassString,
-					bool.FalseString); // so normal events can be telemetry limited
-				telemetryProperties.Add(TelemetryStrings.LimiterFeedbackBypassString, bool.TrueString);
+				telemetryProperties[TelemetryStrings.LimiterBypassString] =
+					limitBypass ? bool.TrueString : bool.FalseString; // so normal events can be telemetry limited
+				telemetryProperties[TelemetryStrings.LimiterFeedbackBypassString] = bool.TrueString;
 			}
 
 			var eventName =
@@ -195,15 +196,16 @@ namespace Axis.Telemetry
 			IDictionary<string, string> telemetryProperties,
 			bool limitBypass)
 		{
-			if (telemetryProperties == null) telemetryProperties = new Dictionary<string, string>();
+			telemetryProperties = telemetryProperties == null
+				? new Dictionary<string, string>()
+				: new Dictionary<string, string>(telemetryProperties);
 
-			telemetryProperties.Add(TelemetryStrings.TelemetryCategoryString, telemetryCategory);
-			telemetryProperties.Add(
-				TelemetryStrings.ExceptionFatalString,
-				isFatal ? bool.TrueString : bool.FalseString);
+			telemetryProperties[TelemetryStrings.TelemetryCategoryString] = telemetryCategory;
+			telemetryProperties[TelemetryStrings.ExceptionFatalString] =
+				isFatal ? bool.TrueString : bool.FalseString;
 
 			if (limitBypass)
-				telemetryProperties.Add(TelemetryStrings.LimiterBypassString, bool.TrueString);
+				telemetryProperties[TelemetryStrings.LimiterBypassString] = bool.TrueString;
 
 			telemetryClientWrapper.TrackException(ex, telemetryProperties);
 		}

@@ -40,6 +40,7 @@ public class RuleTests
 
         Assert.True(Valid("Rear cameras 2"));
         Assert.False(Valid(""));
+        Assert.False(Valid(null));
         Assert.False(Valid(new string('a', 31)));
         Assert.False(Valid("Rear-cameras"));
         Assert.False(Valid(" Rear"));

@@ -200,6 +200,17 @@ public class ServiceTests
             await ComponentHost.WaitForAsync(() => component.AcsSaid("StartRecording cam-2", mark) && console.ToString().Contains("Bluetooth LE beacon: company 0x0D5B, data 0002EFCDAB8967452301"));
             Assert.False(component.AcsSaid("StartRecording cam-1", mark));
 
+            // Run again, twice, while the beacon still sends: each new beacon replaces the one before.
+            for (var beacons = 2; beacons <= 3; beacons++)
+            {
+                component.SetInput(0, 0);
+                await ComponentHost.WaitForAsync(() => !component.Services.GetRequiredService<GPIOMonitor>().PortStates[0]);
+                component.SetInput(0, 1);
+                await ComponentHost.WaitForAsync(() => console.ToString().Split("Bluetooth LE beacon: company 0x0D5B").Length == beacons + 1, 5);
+            }
+
+            Assert.Contains(component.Log(), l => l.Contains("Canceled bluetooth beacon advertising."));
+
             component.SetInput(1, 1);
             component.SetInput(2, 1);
             await ComponentHost.WaitForAsync(() => File.Exists(shutdownLog) && File.ReadAllLines(shutdownLog).Length == 2);

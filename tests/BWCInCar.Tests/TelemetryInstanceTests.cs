@@ -14,8 +14,11 @@ public class TelemetryInstanceTests
     public void EventsAndExceptionsReachTheCustomProcessorUntilDisabled()
     {
         var telemetry = new TelemetryInstance(new Context(this, limiterActive: false, 10));
-        telemetry.Event("Category", "Label", new Dictionary<string, string> { ["Key"] = "Value" });
-        telemetry.Exception("Category", new InvalidOperationException("Broken"), isFatal: false);
+        var properties = new Dictionary<string, string> { ["Key"] = "Value" };
+        telemetry.Event("Category", "Label", properties);
+        telemetry.Event("Category", "Again", properties);
+        telemetry.Exception("Category", new InvalidOperationException("Broken"), isFatal: false, properties);
+        telemetry.Exception("Category", new InvalidOperationException("Broken again"), isFatal: false, properties);
         telemetry.PageView("Settings");
         telemetry.Disable(silent: true);
         telemetry.Event("Category", "Dropped");
@@ -23,9 +26,12 @@ public class TelemetryInstanceTests
         var sent = Assert.IsType<EventTelemetry>(seen[0]);
         Assert.Equal("[Category] Label", sent.Name);
         Assert.Equal("Value", sent.Properties["Key"]);
-        Assert.Equal("Broken", Assert.IsType<ExceptionTelemetry>(seen[1]).Exception.Message);
-        Assert.Equal("Settings", Assert.IsType<PageViewTelemetry>(seen[2]).Name);
-        Assert.Equal(3, seen.Count);
+        Assert.Equal("[Category] Again", Assert.IsType<EventTelemetry>(seen[1]).Name);
+        Assert.Equal("Broken", Assert.IsType<ExceptionTelemetry>(seen[2]).Exception.Message);
+        Assert.Equal("Value", Assert.IsType<ExceptionTelemetry>(seen[3]).Properties["Key"]);
+        Assert.Equal("Settings", Assert.IsType<PageViewTelemetry>(seen[4]).Name);
+        Assert.Equal(5, seen.Count);
+        Assert.Single(properties);
     }
 
     [Fact]
@@ -38,13 +44,14 @@ public class TelemetryInstanceTests
         }
 
         telemetry.Event("Category", "Bypass", limitBypass: true);
+        telemetry.Event("Category", "Feedback", limitBypass: true, feedbackBypass: true);
         Thread.Sleep(400);
         telemetry.Event("Category", "Later");
 
         Assert.Equal(
-            new[] { "[Category] Event 0", "[Category] Event 1", "[Category] Bypass", "[Category] Later", "[Category] TelemetryOverflow" },
+            new[] { "[Category] Event 0", "[Category] Event 1", "[Category] Bypass", "[Category] Feedback", "[Category] Later", "[Category] TelemetryOverflow" },
             seen.Cast<EventTelemetry>().Select(e => e.Name));
-        Assert.Equal("3", ((EventTelemetry)seen[4]).Properties["DroppedMessages"]);
+        Assert.Equal("3", ((EventTelemetry)seen[5]).Properties["DroppedMessages"]);
     }
 
     private sealed class Context(TelemetryInstanceTests test, bool limiterActive, int maxMessages) : ITelemetryContext

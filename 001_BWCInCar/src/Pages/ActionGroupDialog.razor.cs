@@ -24,9 +24,9 @@ namespace BWC.In.Car.Pages
         [Parameter]
         public GPIOValidator GPIOValidator { get; set; }
 
-        protected override void OnParametersSet()
+        protected override void OnInitialized()
         {
-            // This runs on every parameter update and recaptures the current name.
+            // This runs once, when the dialog opens, so later parameter updates keep the first name.
             this.actionNameBeforeChange = this.RecordingGroupItem.ActionName;
         }
 

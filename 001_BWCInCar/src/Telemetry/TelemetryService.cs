@@ -122,14 +122,14 @@ namespace BWC.In.Car.Telemetry
             {
                 var serverInfo = JsonConvert.DeserializeObject<SystemInformationDto>(serverInfoResult);
 
-                this.configuration.AcsVersion = serverInfo.ServerDisplayVersion;
+                this.configuration.AcsVersion = serverInfo?.ServerDisplayVersion;
             }
 
             var pluginsResult = await this.acsCommunicationService.GetPluginsAsync(ct);
             if (pluginsResult != null)
             {
                 var components = JsonConvert.DeserializeObject<ComponentInformationDto>(pluginsResult);
-                var plugin = components.Plugins.FirstOrDefault(c => c.Id == StringConstants.PluginId);
+                var plugin = components?.Plugins.FirstOrDefault(c => c.Id == StringConstants.PluginId);
                 // If the plugin is not listed, this becomes null and is reported as an empty
                 // string.
                 this.configuration.ComponentVersion = plugin?.Version;
@@ -264,9 +264,9 @@ namespace BWC.In.Car.Telemetry
                     this.lastTelemetrySendTime = DateTime.Now;
                 }
             }
-            catch (NetworkInformationException ex)
+            catch (Exception ex)
             {
-                // Network lookup failures are recorded and reported with the next send.
+                // Network lookup and send failures are recorded and reported with the next send.
                 this.telemetryData.AddOrUpdateTelemetryErrors(ex.Message, ex.StackTrace);
             }
             finally

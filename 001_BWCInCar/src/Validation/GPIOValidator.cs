@@ -35,7 +35,7 @@ public class GPIOValidator : AbstractValidator<GPIOActionModel>
 
     private bool Untrimmable(string actionName)
     {
-        return actionName.Length == actionName.Trim().Length;
+        return actionName is null || actionName.Length == actionName.Trim().Length;
     }
 
     /// <summary>

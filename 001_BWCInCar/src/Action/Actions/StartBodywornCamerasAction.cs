@@ -8,7 +8,7 @@ public class StartBodywornCamerasAction : IAction, IDisposable
 {
     private readonly IBluetoothService bluetoothService;
     private readonly ILogger<StartBodywornCamerasAction> logger;
-    private CancellationTokenSource? cts = new();
+    private static CancellationTokenSource? cts = new();
 
     public StartBodywornCamerasAction(IBluetoothService bluetoothService, ILogger<StartBodywornCamerasAction> logger)
     {
@@ -20,21 +20,26 @@ public class StartBodywornCamerasAction : IAction, IDisposable
     {
         try
         {
-            using var linkedCancellationToken = CancellationTokenSource.CreateLinkedTokenSource(ct, cts.Token);
-
             if (bluetoothService.IsBluetoothBeaconSending())
             {
                 // Prior beacon still running, replace it
                 await cts.CancelAsync();
+                cts = new CancellationTokenSource();
             }
+
+            using var linkedCancellationToken = CancellationTokenSource.CreateLinkedTokenSource(ct, cts.Token);
 
             await bluetoothService.SendBeaconAsync(linkedCancellationToken.Token);
         }
         catch (OperationCanceledException)
         {
             logger.LogInformation($"Canceled bluetooth beacon advertising.");
-            cts?.Dispose();
-            cts = new CancellationTokenSource();
+            // A beacon that replaced this one already holds a new source; only a cancelled one is renewed.
+            if (cts?.IsCancellationRequested == true)
+            {
+                cts?.Dispose();
+                cts = new CancellationTokenSource();
+            }
         }
         catch (Exception e)
         {

@@ -44,7 +44,7 @@ public class NativeBeaconControl : IBeacon, IDisposable
             bluetoothLEAdvertisementPublisher.Start();
             await Task.WhenAny(btIsStartedTcs.Task, Task.Delay(TimeSpan.FromSeconds(NumberOfSecondsBeforeTimeOut)));
 
-            if (btIsStartedTcs is not null && await btIsStartedTcs.Task)
+            if (btIsStartedTcs is not null && btIsStartedTcs.Task.IsCompleted && await btIsStartedTcs.Task)
             {
                 logger.LogInformation($"Starting sending beacons from native Bluetooth device, will send " +
                                       $"beacons for {NumberOfSecondsToSendBeacon} seconds.");
@@ -58,11 +58,11 @@ public class NativeBeaconControl : IBeacon, IDisposable
         }
         finally
         {
-            bluetoothLEAdvertisementPublisher.Stop();
-            bluetoothLEAdvertisementPublisher.Advertisement.ManufacturerData.Clear();
-            btIsStartedTcs = null;
             if (semaphoreAcquired)
             {
+                bluetoothLEAdvertisementPublisher.Stop();
+                bluetoothLEAdvertisementPublisher.Advertisement.ManufacturerData.Clear();
+                btIsStartedTcs = null;
                 bluetoothSemaphore.Release();    
             }
             logger.LogInformation("Stopped sending beacons from native Bluetooth device.");
