@@ -10,7 +10,7 @@ state=${STUBS_STATE:-$stubs/state}
 mkdir -p "$state/data/Data" "$state/data/Logs"
 
 dotnet build -v q -nologo "$stubs/AcsServer/AcsServer.csproj" -o "$state/acs-bin" >/dev/null
-dotnet publish -v q -nologo "$stubs/../001_BWCInCar/BWCInCar.csproj" -c Release -o "$state/component" >/dev/null
+dotnet publish -v q -nologo "$stubs/../BWCInCar/BWCInCar.csproj" -c Release -o "$state/component" >/dev/null
 echo "$state/data" > "$state/component/ComponentDataPath.txt"
 
 export ACS_STUB_STATE=$state/acs

@@ -1,5 +1,5 @@
 // Stand-in for the maker's own Axis.Core library, which is not served: only the member that
-// 002_AxisTelemetry uses. It marks a class meant to be injected as one shared instance.
+// AxisTelemetry uses. It marks a class meant to be injected as one shared instance.
 using System;
 
 namespace Axis.Core.DependencyInjection
