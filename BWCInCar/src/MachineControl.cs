@@ -9,7 +9,7 @@ namespace BWC.In.Car
                 new MachineTemplateModel(){
                     Id = 1, 
                     Name = "Onlogic Karbon 410", 
-                    bTLEUSBModel = new BTLEUSBModel
+                    BTLEUSBModel = new BTLEUSBModel
                     {VendorName = "Intel Corp.",
                      VID = 32903, ProductName = "Wireless-AC 9260 Bluetooth Adapter",
                      PID = 37
@@ -17,7 +17,7 @@ namespace BWC.In.Car
                 new MachineTemplateModel(){
                     Id = 2, 
                     Name = "Developer PC with BT dongle",
-                    bTLEUSBModel = new BTLEUSBModel
+                    BTLEUSBModel = new BTLEUSBModel
                     {VendorName = "ASUS",
                     VID = 2821, ProductName = "Bluetooth dongle",
                     PID = 6091}}

@@ -97,14 +97,14 @@ public sealed class PageTests : IAsyncLifetime
 
         page.FindAll("button").Single(b => b.TextContent.Contains("Add action group")).Click();
         SaveGroup("Front");
-        page.WaitForAssertion(() => Assert.Contains(gpioActions.GetSystemActionsList(), a => a.ActionName == "Front"));
-        var group = gpioActions.GetSystemActionsList().Single();
+        page.WaitForAssertion(() => Assert.Contains(gpioActions.GetNonSystemActionsList(), a => a.ActionName == "Front"));
+        var group = gpioActions.GetNonSystemActionsList().Single();
 
         page.FindAll("button").Single(b => b.TextContent.Contains("Add action group")).Click();
         SaveGroup("Front");
         dialogs.WaitForAssertion(() => Assert.Contains("already exist", dialogs.Markup));
         dialogs.FindAll("button").Single(b => b.TextContent.Trim() == "Cancel").Click();
-        Assert.Single(gpioActions.GetSystemActionsList());
+        Assert.Single(gpioActions.GetNonSystemActionsList());
 
         page.FindAll("button").Single(b => b.TextContent.Trim() == "Rename").Click();
         SaveGroup("Front seats");
@@ -112,7 +112,7 @@ public sealed class PageTests : IAsyncLifetime
 
         Service<CameraListService>().cameraList.First(c => c.CameraId == "cam-1").RecordingGroups = new[] { group.ActionId };
         page.FindAll("button").Single(b => b.TextContent.Trim() == "Delete").Click();
-        page.WaitForAssertion(() => Assert.Empty(gpioActions.GetSystemActionsList()));
+        page.WaitForAssertion(() => Assert.Empty(gpioActions.GetNonSystemActionsList()));
         Assert.Empty(Service<IStorageLocal>().LoadCameraGroups("cam-1"));
         await ComponentHost.WaitForAsync(() => component.AcsSaid($"Action Group \"Front seats\" deleted with groupId \"{group.ActionId}\"", mark));
         Assert.True(component.AcsSaid($"Action Group \"Front\" added with groupId \"{group.ActionId}\"", mark));

@@ -8,9 +8,9 @@ public class ActionMessageEventService : IActionMessageEventService
 {
     private readonly ConcurrentQueue<MessageEventData> eventQueue = new ConcurrentQueue<MessageEventData>();
 
-    public void AddTriggerEvent(MessageEventData gPIOActionModel)
+    public void AddTriggerEvent(MessageEventData messageEventData)
     {
-        eventQueue.Enqueue(gPIOActionModel);
+        eventQueue.Enqueue(messageEventData);
     }
 
     public bool AnyEventsToProcess()

@@ -29,7 +29,7 @@ namespace BWC.In.Car.Action
 
     public interface IActionMessageEventService
     {
-        void AddTriggerEvent(MessageEventData gPIOActionModel);
+        void AddTriggerEvent(MessageEventData messageEventData);
 
         bool AnyEventsToProcess();
 

@@ -37,7 +37,7 @@ namespace BWC.In.Car.GPIO
         public IList<GPIOActionModel> ActionList => actionsList;
 
         // Returns a list of all non system actions 
-        public List<GPIOActionModel> GetSystemActionsList()
+        public List<GPIOActionModel> GetNonSystemActionsList()
         {
             return actionsList.FindAll(x => x.ActionSystem == false);
         }
@@ -121,18 +121,18 @@ namespace BWC.In.Car.GPIO
             actionRepository.DeleteAction(item.ActionId);
         }
 
-        public bool TryGetActionByPin(PinMap pinMap, out GPIOActionModel gPIOActionModel)
+        public bool TryGetActionByPin(PinMap pinMap, out GPIOActionModel action)
         {
-            gPIOActionModel = actionsList.Find(x => x.GIPOPin == pinMap);
+            action = actionsList.Find(x => x.GIPOPin == pinMap);
 
-            return gPIOActionModel != null;
+            return action != null;
         }
 
-        public bool TryGetActionById(string actionId, out GPIOActionModel gPIOActionModel)
+        public bool TryGetActionById(string actionId, out GPIOActionModel action)
         {
-            gPIOActionModel = actionsList.Find(x => x.ActionId == actionId);
+            action = actionsList.Find(x => x.ActionId == actionId);
 
-            return gPIOActionModel != null;
+            return action != null;
         }
     }
 }

@@ -16,7 +16,7 @@ namespace BWC.In.Car.GPIO
     public class GPIOMonitorHWCBackgroundService : BackgroundService
     {
         // Classes dependent on IO pins
-        private GPIOMonitor gPIOMonitor;
+        private GPIOMonitor gpioMonitor;
 
         // Injection Services
         private readonly ILogger<GPIOMonitorHWCBackgroundService> logger;
@@ -52,13 +52,13 @@ namespace BWC.In.Car.GPIO
 
         private IntPtr ioPinsPointer = IntPtr.Zero;
 
-        public GPIOMonitorHWCBackgroundService(GPIOMonitor gPIOMonitor,
+        public GPIOMonitorHWCBackgroundService(GPIOMonitor gpioMonitor,
                                                 ILogger<GPIOMonitorHWCBackgroundService> logger,
                                                 TelemetryData telemetryData,
                                                 IActionMessageEventService actionMessageEventService,
                                                 PinStateChangeSimulator pinStateChangeSimulator)
         {
-            this.gPIOMonitor = gPIOMonitor;
+            this.gpioMonitor = gpioMonitor;
             this.logger = logger;
             this.telemetryData = telemetryData;
             this.actionMessageEventService = actionMessageEventService;
@@ -93,12 +93,12 @@ namespace BWC.In.Car.GPIO
 
                             // Once all pins are toggled, we poll the state of all connected pins.
                             // At (some point during) the startup the GPIO board will send messages as if the digital input pins are flipping for all pins based on their actual state.
-                            MarshalUnmanagedArrayToArray(GetGPIOState(), NumberOfGPIOPorts, out int[] BoardPinState);
+                            MarshalUnmanagedArrayToArray(GetGPIOState(), NumberOfGPIOPorts, out int[] boardPinState);
 
-                            for (int i = 0; i < BoardPinState.Length; i++)
+                            for (int i = 0; i < boardPinState.Length; i++)
                             {
-                                var pinState = BoardPinState[i] == 0;
-                                gPIOMonitor.PortStates[i] = pinState;
+                                var pinState = boardPinState[i] == 0;
+                                gpioMonitor.PortStates[i] = pinState;
                                 if (pinState)
                                 {
                                     // The following log message is useful to identify pin configurations that need to be laid out differently - for example digital outputs connected to the digital inputs.
@@ -189,7 +189,7 @@ namespace BWC.In.Car.GPIO
 
                 var portIndex = GPIOPins.InputPins.Length + pin;
 
-                gPIOMonitor.PortStates[portIndex] = state;
+                gpioMonitor.PortStates[portIndex] = state;
 
                 logger.LogInformation($"Turned on output pin: {pin}");
             }
@@ -232,7 +232,7 @@ namespace BWC.In.Car.GPIO
 
         private void ChangePinState(object sender, PinStateModel pin)
         {
-            gPIOMonitor.PortStates[pin.port] = pin.state;
+            gpioMonitor.PortStates[pin.port] = pin.state;
 
             actionMessageEventService.AddTriggerEvent(new MessageEventData(
                 MessageEventType.PinHasChangedState,

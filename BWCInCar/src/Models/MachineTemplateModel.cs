@@ -7,7 +7,7 @@ namespace BWC.In.Car.Models
     {
         public int Id { get; set; }
         public string Name { get; set; }
-        public BTLEUSBModel bTLEUSBModel { get; set; }
+        public BTLEUSBModel BTLEUSBModel { get; set; }
 
     }
 }

@@ -29,7 +29,7 @@ namespace BWC.In.Car.Pages
         public string UserToken { get; set; }
 
         // The action groups are the actions that are not system actions.
-        private List<GPIOActionModel> Groups => this.GPIOActions.GetSystemActionsList();
+        private List<GPIOActionModel> Groups => this.GPIOActions.GetNonSystemActionsList();
 
         protected override async Task OnInitializedAsync()
         {
