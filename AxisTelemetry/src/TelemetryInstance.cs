@@ -9,19 +9,8 @@ using Axis.Telemetry.Private;
 using Microsoft.ApplicationInsights.Extensibility;
 using Microsoft.ApplicationInsights.Extensibility.Implementation;
 
-#region Axis.Telemetry version 4.3.9257.15655
-#pragma warning disable
-#pragma warning disable CS0108 // hides inherited member
-#pragma warning disable CS0162 // unreachable code
-#pragma warning disable CS0219 // assigned but never used
-#pragma warning disable CS0414 // assigned but never used
-#pragma warning disable CS0649 // never assigned
-#pragma warning disable CS1573 // missing param
-#pragma warning disable CS1591 // missing XML
-#pragma warning disable CS1712 // missing type param XML
 namespace Axis.Telemetry
 {
-	#region Axis.Telemetry\TelemetryInstance.cs
 	/// <summary>
 	///     A wrapper that injects telemetry into Axis.Framework projects.
 	///     The intended way of injecting this in the desired project is using <see cref="Ninject" />
@@ -234,17 +223,12 @@ namespace Axis.Telemetry
 				telemetryBuilder.Build();
 		}
 	}
-	#endregion
 }
 
 namespace Axis.Telemetry.Private
 {
-	#region Axis.Telemetry\Private\TelemetryClientWrapper.cs
 	internal class TelemetryClientWrapper
 		: ITelemetryClientWrapper, IDisposable
-#pragma warning restore CS1573 // missing param
-#pragma warning restore CS1591 // missing XML
-#pragma warning restore CS1712 // missing type param XML
 	{
 		private readonly Microsoft.ApplicationInsights.TelemetryClient telemetryClient;
 		private readonly Microsoft.ApplicationInsights.Extensibility.TelemetryConfiguration configuration;
@@ -317,9 +301,7 @@ namespace Axis.Telemetry.Private
 			configuration.Dispose();
 		}
 	}
-	#endregion
 
-	#region Axis.Telemetry\Private\TelemetryLimiter.cs
 	internal class TelemetryLimiter : IExtendedTelemetryProcessor
 	{
 		private readonly DateTime[] limitCircularBuffer;
@@ -425,29 +407,22 @@ namespace Axis.Telemetry.Private
 			return false;
 		}
 	}
-	#endregion
 
-	#region Axis.Telemetry\Private\TimeProvider.cs
 	internal class TimeProvider : ITimeProvider
 	{
 		public DateTime Now => DateTime.Now;
 	}
-	#endregion
-
 }
 
 namespace Axis.Telemetry
 {
-	#region Axis.Telemetry\IExtendedTelemetryProcessor.cs
 	// Adds a setter for next telemetry process on the pipeline
 	public interface IExtendedTelemetryProcessor : Microsoft.ApplicationInsights.Extensibility.ITelemetryProcessor
 	{
 		Microsoft.ApplicationInsights.Extensibility.ITelemetryProcessor SetNext(
 			Microsoft.ApplicationInsights.Extensibility.ITelemetryProcessor next);
 	}
-	#endregion
 
-	#region Axis.Telemetry\ITelemetryContext.cs
 	/// <summary>
 	///     Telemetry Context
 	/// </summary>
@@ -466,9 +441,7 @@ namespace Axis.Telemetry
 
 		IExtendedTelemetryProcessor[] GetCustomExtendedTelemetryProcessor();
 	}
-	#endregion
 
-	#region Axis.Telemetry\ITelemetryInstance.cs
 	/// <summary>
 	///     Abstracts Axis.Telemetry functionality into an interface
 	/// </summary>
@@ -517,16 +490,11 @@ namespace Axis.Telemetry
 			bool limitBypass = false,
 			bool feedbackBypass = false);
 	}
-	#endregion
 }
 
 namespace Axis.Telemetry.Private
 {
-	#region Axis.Telemetry\Private\ITelemetryClientWrapper.cs
 	internal interface ITelemetryClientWrapper
-#pragma warning restore CS1573 // missing param
-#pragma warning restore CS1591 // missing XML
-#pragma warning restore CS1712 // missing type param XML
 	{
 		Microsoft.ApplicationInsights.Extensibility.TelemetryConfiguration GetConfiguration();
 		void Flush();
@@ -535,16 +503,12 @@ namespace Axis.Telemetry.Private
 		void TrackException(Exception ex, IDictionary<string, string> properties);
 		void TrackEvent(string eventName, IDictionary<string, string> properties);
 	}
-	#endregion
 
-	#region Axis.Telemetry\Private\ITimeProvider.cs
 	internal interface ITimeProvider
 	{
 		DateTime Now { get; }
 	}
-	#endregion
 
-	#region Axis.Telemetry\Private\TelemetryStrings.cs
 	internal static class TelemetryStrings
 	{
 		public const string TelemetryCategoryString = "Category";
@@ -563,19 +527,4 @@ namespace Axis.Telemetry.Private
 		public const string DroppedMessagesString = "DroppedMessages";
 		public const string MessageLimitString = "MessageLimit";
 	}
-	#endregion
-
 }
-#pragma warning restore
-#pragma warning restore CS0108 // hides inherited member
-#pragma warning restore CS0162 // unreachable code
-#pragma warning restore CS0219 // assigned but never used
-#pragma warning restore CS0414 // assigned but never used
-#pragma warning restore CS0649 // never assigned
-#pragma warning restore CS1573 // missing param
-#pragma warning restore CS1591 // missing XML
-#pragma warning restore CS1712 // missing type param XML
-#pragma warning restore CS8600 // converting null literal or possible null value to non-nullable type
-#pragma warning restore CS8602 // possible null reference argument
-#pragma warning restore CS8618 // must contain a non-null value
-#endregion Axis.Telemetry version 4.3.9257.15655
