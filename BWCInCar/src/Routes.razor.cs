@@ -17,21 +17,21 @@ namespace BWC.In.Car
             // Each one must stay fixed for its position in this method.
             __builder.OpenComponent<global::Microsoft.AspNetCore.Components.Routing.Router>(0);
             // Only routable components in the same assembly as Routes are discovered.
-            __builder.AddComponentParameter(1, "AppAssembly", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::System.Reflection.Assembly>(typeof(global::BWC.In.Car.Routes).Assembly));
+            __builder.AddComponentParameter(1, "AppAssembly", typeof(global::BWC.In.Car.Routes).Assembly);
             // Runs when the URL matches a route. routeData carries the page type and its route
             // parameter values.
-            __builder.AddAttribute(2, "Found", (MulticastDelegate)(RenderFragment<global::Microsoft.AspNetCore.Components.RouteData>)((global::Microsoft.AspNetCore.Components.RouteData routeData) => (__builder2) =>
+            __builder.AddAttribute(2, "Found", (RenderFragment<global::Microsoft.AspNetCore.Components.RouteData>)((global::Microsoft.AspNetCore.Components.RouteData routeData) => (__builder2) =>
             {
                 __builder2.OpenComponent<global::Microsoft.AspNetCore.Components.RouteView>(3);
-                __builder2.AddComponentParameter(4, "RouteData", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Microsoft.AspNetCore.Components.RouteData>(routeData));
+                __builder2.AddComponentParameter(4, "RouteData", routeData);
                 // Pages that declare no layout of their own are wrapped in MainLayout.
-                __builder2.AddComponentParameter(5, "DefaultLayout", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::System.Type>(typeof(global::BWC.In.Car.Shared.MainLayout)));
+                __builder2.AddComponentParameter(5, "DefaultLayout", typeof(global::BWC.In.Car.Shared.MainLayout));
                 __builder2.CloseComponent();
                 __builder2.AddMarkupContent(6, "\r\n        ");
                 // After each navigation, focus moves to the page's first h1 element.
                 __builder2.OpenComponent<global::Microsoft.AspNetCore.Components.Routing.FocusOnNavigate>(7);
-                __builder2.AddComponentParameter(8, "RouteData", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Microsoft.AspNetCore.Components.RouteData>(routeData));
-                __builder2.AddComponentParameter(9, "Selector", (object)"h1");
+                __builder2.AddComponentParameter(8, "RouteData", routeData);
+                __builder2.AddComponentParameter(9, "Selector", "h1");
                 __builder2.CloseComponent();
             }
             ));

@@ -12,44 +12,31 @@ internal static class BluetoothHelper
     {
         byte[] systemUuidBytes = ConvertToBytesArray(systemUuid.Replace("-", ""));
         byte[] epochTimeBytes = GetEpochTimeAsBytes(currentTime);
-        return BeaconPayloadExtensions.AddHash(
-            BeaconPayloadExtensions.AddReserved(
-                BeaconPayloadExtensions.AddBadTimeFlag(
-                    BeaconPayloadExtensions.AddTimestamp(
-                        BeaconPayloadExtensions.AddSystemUuid(
-                            BeaconPayloadExtensions.AddEventType(
-                                BeaconPayloadExtensions.AddVersion(
-                                    BeaconPayloadExtensions.AddHeader(new List<byte>(), false))),
-                            systemUuidBytes,
-                            false),
-                        epochTimeBytes),
-                    BadTimeFlag)),
-            systemUuidBytes,
-            epochTimeBytes,
-            BadTimeFlag)
-        .ToArray();
+        return new List<byte>()
+            .AddHeader(false)
+            .AddVersion()
+            .AddEventType()
+            .AddSystemUuid(systemUuidBytes, false)
+            .AddTimestamp(epochTimeBytes)
+            .AddBadTimeFlag(BadTimeFlag)
+            .AddReserved()
+            .AddHash(systemUuidBytes, epochTimeBytes, BadTimeFlag)
+            .ToArray();
     }
 
     internal static byte[] GetBeaconPayloadWithoutHeader(string systemUuid, DateTime currentTime)
     {
         byte[] systemUuidBytes = ConvertToBytesArray(systemUuid.Replace("-", ""));
         byte[] epochTimeBytes = GetEpochTimeAsBytes(currentTime);
-        return BeaconPayloadExtensions.AddHash(
-             BeaconPayloadExtensions.AddReserved(
-                BeaconPayloadExtensions.AddBadTimeFlag(
-                    BeaconPayloadExtensions.AddTimestamp(
-                        BeaconPayloadExtensions.AddSystemUuid(
-                            BeaconPayloadExtensions.AddEventType(
-                                BeaconPayloadExtensions.AddVersion(
-                                    new List<byte>())),
-                            systemUuidBytes,
-                            false),
-                        epochTimeBytes),
-                    BadTimeFlag)),
-            systemUuidBytes,
-            epochTimeBytes,
-            BadTimeFlag)
-        .ToArray();
+        return new List<byte>()
+            .AddVersion()
+            .AddEventType()
+            .AddSystemUuid(systemUuidBytes, false)
+            .AddTimestamp(epochTimeBytes)
+            .AddBadTimeFlag(BadTimeFlag)
+            .AddReserved()
+            .AddHash(systemUuidBytes, epochTimeBytes, BadTimeFlag)
+            .ToArray();
     }
 
     private static byte[] ConvertToBytesArray(string message)
@@ -63,8 +50,7 @@ internal static class BluetoothHelper
             listBytes.Add(newByte);
         }
         listBytes.Reverse();
-        byte[] payload = listBytes.ToArray();
-        return payload;
+        return listBytes.ToArray();
     }
 
     /// <summary>

@@ -28,6 +28,6 @@ public class ServiceHelper : IServiceHelper
     }
 
     public async Task<bool> GetAcsApiVersionAsync(CancellationToken ct)
-        => await acsCommunicationService.GetAcsApiVersionAsync(ct) != null ? true : false;
+        => await acsCommunicationService.GetAcsApiVersionAsync(ct) != null;
 
 }

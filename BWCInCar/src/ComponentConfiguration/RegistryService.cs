@@ -31,7 +31,7 @@ public class RegistryService : IRegistryService
             return guid;
         }
 
-        if (TryGetGuid(keyName, "Software\\Axis Communications\\AXIS Camera Station Server", out guid))
+        if (TryGetGuid(keyName, StringConstants.RegistryBaseAddress, out guid))
         {
             return guid;
         }
@@ -95,7 +95,7 @@ public class RegistryService : IRegistryService
     /// <param name="keyName"></param>
     /// <param name="baseAddress"></param>
     /// <returns></returns>
-    private object? ReadRegistry(string keyName, string baseAddress = "Software\\Axis Communications\\AXIS Camera Station Server")
+    private object? ReadRegistry(string keyName, string baseAddress = StringConstants.RegistryBaseAddress)
     {
         try
         {

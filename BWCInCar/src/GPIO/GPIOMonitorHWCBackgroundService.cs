@@ -28,26 +28,26 @@ namespace BWC.In.Car.GPIO
 
         const int NumberOfGPIOPorts = 8;
 
-        [UnmanagedFunctionPointer(System.Runtime.InteropServices.CallingConvention.StdCall)]
+        [UnmanagedFunctionPointer(CallingConvention.StdCall)]
         private delegate void ProgressCallbackGPIO(PinStateModel value);
 
         // The Connect() function establishes a connection to the board using I2C communication protocol. If the connection can be successfully made, the function will return a non-zero value.
-        [DllImport("AxisOnLogicGPIO.dll")]
+        [DllImport(StringConstants.AxisOnLogicNativeDLL)]
         private static extern IntPtr Connect();
 
         // The Disconnect() function closes the existing communication channel if a valid connection has been established in prior step. If no valid connection exists, the function returns early and performs no action.
-        [DllImport("AxisOnLogicGPIO.dll")]
+        [DllImport(StringConstants.AxisOnLogicNativeDLL)]
         private static extern void Disconnect(IntPtr fd);
 
         // The GetGPIOState() function retrieves the current state of the On-Board GPIO pins as an array with one value per pin.
-        [DllImport("AxisOnLogicGPIO.dll")]
+        [DllImport(StringConstants.AxisOnLogicNativeDLL)]
         private static extern IntPtr GetGPIOState();
 
-        [DllImport("AxisOnLogicGPIO.dll")]
+        [DllImport(StringConstants.AxisOnLogicNativeDLL)]
         private static extern void GPIORead([MarshalAs(UnmanagedType.FunctionPtr)] ProgressCallbackGPIO callbackPointer, IntPtr fd);
 
         // The GPIOWrite() function takes a port and a state, and sends data to that port to change the state.
-        [DllImport("AxisOnLogicGPIO.dll")]
+        [DllImport(StringConstants.AxisOnLogicNativeDLL)]
         private static extern void GPIOWrite(int port, bool state, IntPtr fd);
 
         private IntPtr ioPinsPointer = IntPtr.Zero;

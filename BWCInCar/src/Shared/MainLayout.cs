@@ -57,7 +57,7 @@ namespace BWC.In.Car.Shared
             // These providers render before the layout content so that dialogs and snackbars
             // opened from any page have a place to appear.
             __builder.OpenComponent<global::MudBlazor.MudThemeProvider>(0);
-            __builder.AddComponentParameter(1, "Theme", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::MudBlazor.MudTheme>(_lightTheme));
+            __builder.AddComponentParameter(1, "Theme", _lightTheme);
             __builder.CloseComponent();
             __builder.AddMarkupContent(2, "\r\n");
             __builder.OpenComponent<global::MudBlazor.MudDialogProvider>(3);

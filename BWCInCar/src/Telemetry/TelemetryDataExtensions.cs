@@ -19,13 +19,13 @@ internal static class TelemetryDataExtensions
         {
             telemetryData.Exceptions.Add(stackTrace, new TelemetryExceptionInfo()
             {
-                Messages = new List<string> { errorMessage.ToString(System.Globalization.CultureInfo.InvariantCulture) },
+                Messages = new List<string> { errorMessage },
                 Count = 1,
             });
         }
-        else if (!telemetryData.Exceptions[stackTrace].Messages.Contains(errorMessage.ToString(System.Globalization.CultureInfo.InvariantCulture)))
+        else if (!telemetryData.Exceptions[stackTrace].Messages.Contains(errorMessage))
         {
-            telemetryData.Exceptions[stackTrace].Messages.Add(errorMessage.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            telemetryData.Exceptions[stackTrace].Messages.Add(errorMessage);
             telemetryData.Exceptions[stackTrace].Count += 1;
         }
         else

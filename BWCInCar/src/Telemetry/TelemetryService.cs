@@ -145,7 +145,7 @@ namespace BWC.In.Car.Telemetry
                 _telemetryInstance.Event(
                     StringConstants.TelemetryCategory, 
                     eventType, 
-                    this.GetTelemetryProperties(null, "No errors.", null));
+                    this.GetTelemetryProperties(null, StringConstants.NoTelemetryErrors, null));
             }
             else
             {
@@ -178,61 +178,14 @@ namespace BWC.In.Car.Telemetry
         {
             var errorProperties = new Dictionary<string, string>();
 
-            var stackTraceProperty =
-                TelemetryProperty
-                    .StackTrace
-                    .ToString();
-
-            errorProperties[stackTraceProperty] = stackTrace;
-
-            var errorMessageProperty =
-                TelemetryProperty
-                    .ErrorMessage
-                    .ToString();
-
-            errorProperties[errorMessageProperty] = errorMessage;
-
-            var errorCountProperty =
-                TelemetryProperty
-                    .ErrorCount
-                    .ToString();
-
-            errorProperties[errorCountProperty] = errorCount;
-
-            var logContextProperty =
-                TelemetryProperty
-                    .LogContext
-                    .ToString();
-
-            errorProperties[logContextProperty] = StackedLogContext.CurrentText ?? string.Empty;
-
-            var deploymentEnvironmentProperty =
-               TelemetryProperty
-                   .DeploymentEnvironment
-                   .ToString();
-
-            errorProperties[deploymentEnvironmentProperty] = this.configuration.DeploymentEnvironment;
-
-            var acsVersionProperty =
-             TelemetryProperty
-                 .AcsVersion
-                 .ToString();
-
-            errorProperties[acsVersionProperty] = this.configuration.AcsVersion ?? string.Empty;
-
-            var componentVersionProperty =
-                TelemetryProperty
-                    .ComponentVersion
-                    .ToString();
-
-            errorProperties[componentVersionProperty] = this.configuration.ComponentVersion ?? string.Empty;
-
-            var userIdProperty =
-              TelemetryProperty
-                  .UserId
-                  .ToString();
-
-            errorProperties[userIdProperty] = this.configuration.TelemetryUserId;
+            errorProperties[TelemetryProperty.StackTrace.ToString()] = stackTrace;
+            errorProperties[TelemetryProperty.ErrorMessage.ToString()] = errorMessage;
+            errorProperties[TelemetryProperty.ErrorCount.ToString()] = errorCount;
+            errorProperties[TelemetryProperty.LogContext.ToString()] = StackedLogContext.CurrentText ?? string.Empty;
+            errorProperties[TelemetryProperty.DeploymentEnvironment.ToString()] = this.configuration.DeploymentEnvironment;
+            errorProperties[TelemetryProperty.AcsVersion.ToString()] = this.configuration.AcsVersion ?? string.Empty;
+            errorProperties[TelemetryProperty.ComponentVersion.ToString()] = this.configuration.ComponentVersion ?? string.Empty;
+            errorProperties[TelemetryProperty.UserId.ToString()] = this.configuration.TelemetryUserId;
 
             return errorProperties;
         }

@@ -38,9 +38,9 @@ public class OutputAction : IAction
         }
 
         var pinIndex = Array.IndexOf(GPIOPins.OutputPins, action.GIPOPin);
-        var pinMap = Array.IndexOf(GPIOPins.OutputPins, action.GIPOPin) == -1
+        var pinMap = pinIndex == -1
             ? PinMap.NoPin
-            : GPIOPins.OutputPins[Array.IndexOf(GPIOPins.OutputPins, action.GIPOPin)];
+            : GPIOPins.OutputPins[pinIndex];
 
         await gpioMonitor.SetOutputAsync(pinIndex, true, ct);
 

@@ -7,8 +7,7 @@ public class RecordingLedUpdate : Migration
 {
 	public override void Up()
 	{
-		var updateBool = true;
-		Update.Table("Action").Set(new { ExecuteOnDeactivate = updateBool })
+		Update.Table("Action").Set(new { ExecuteOnDeactivate = true })
 			.Where(new { ActionId = "recordingled" });
 	}
 
