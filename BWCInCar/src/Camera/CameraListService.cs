@@ -75,12 +75,12 @@ namespace BWC.In.Car.Camera
             }
         }
 
-        public void RemoveCamerasFromGroup(string ActionId)
+        public void RemoveCamerasFromGroup(string actionId)
         {
-            var camerasWithActionId = cameraList.Where(x => x.RecordingGroups.Contains(ActionId));
+            var camerasWithActionId = cameraList.Where(x => x.RecordingGroups.Contains(actionId));
             foreach (var camera in camerasWithActionId)
             {
-                camera.RecordingGroups = camera.RecordingGroups.Where(x => x != ActionId);
+                camera.RecordingGroups = camera.RecordingGroups.Where(x => x != actionId);
                 _storageLocal.UpdateRecordVideoGroups(camera.CameraId, camera.RecordingGroups.ToList());
             }
         }

@@ -75,12 +75,12 @@ public static class AuditMessage
     /// <summary>
     /// Audit Log Message based parameters passed.
     /// </summary>
-    /// <param name="CameraName"></param>
+    /// <param name="cameraName"></param>
     /// <param name="groupNames"></param>
     /// <param name="isEnabled">bool to represent isEnabled(true/false)</param>
     /// <returns></returns>
-    public static string AuditLogCameraGroupIsEnabled(string CameraName, string groupNames, bool isEnabled) =>
-        $"Camera {CameraName} is {(isEnabled ? "enabled" : "disabled")} for recording{(groupNames.Any() ? " in groups: { " + groupNames + " }" : ", but no groups are selected.")}";
+    public static string AuditLogCameraGroupIsEnabled(string cameraName, string groupNames, bool isEnabled) =>
+        $"Camera {cameraName} is {(isEnabled ? "enabled" : "disabled")} for recording{(groupNames.Any() ? " in groups: { " + groupNames + " }" : ", but no groups are selected.")}";
 
     /// <summary>
     /// Audit Log Message for BadTimeFlag based on current value.

@@ -4,13 +4,13 @@ namespace BWC.In.Car.Action.Actions
 {
     public class StartStopVehicleCamerasAction : IAction
     {
-        private readonly IAction startCamerasAction;
+        private readonly IAction startVehicleCamerasAction;
         private readonly IAction stopVehicleCamerasAction;
         private readonly ILogger<StartStopVehicleCamerasAction> logger;
 
         public StartStopVehicleCamerasAction(IAction startVehicleCamerasAction, IAction stopVehicleCamerasAction, ILogger<StartStopVehicleCamerasAction> logger)
         {
-            startCamerasAction = startVehicleCamerasAction;
+            this.startVehicleCamerasAction = startVehicleCamerasAction;
             this.stopVehicleCamerasAction = stopVehicleCamerasAction;
             this.logger = logger;
         }
@@ -18,7 +18,7 @@ namespace BWC.In.Car.Action.Actions
         public async Task ExecuteOnAsync(CancellationToken ct)
         {
             logger.LogInformation("Started action: StartStopVehicleCamerasAction");
-            await startCamerasAction.ExecuteOnAsync(ct);
+            await startVehicleCamerasAction.ExecuteOnAsync(ct);
         }
 
         public async Task ExecuteOffAsync(CancellationToken ct)
